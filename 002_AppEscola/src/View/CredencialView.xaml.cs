@@ -1,6 +1,6 @@
 namespace App.Escola.View
 {
-    using App.Escola.ViewModel;
+    using global::App.Escola.ViewModel;
 
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;

@@ -1,0 +1,16 @@
+using App.Escola.ViewModel;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace App.Escola.View
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PasswordView : ContentPage
+    {
+        public PasswordView()
+        {
+            InitializeComponent();
+            BindingContext = new PasswordViewModel();
+        }
+    }
+}
