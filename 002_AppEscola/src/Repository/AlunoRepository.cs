@@ -20,7 +20,7 @@ namespace App.Escola.Repository
         {
             var dbpath = DependencyService.Get<IPath>().GetPath("dbap2024.db3");
 
-            _connection = new SQLiteAsyncConnection(dbpath);
+            _connection = new SQLiteAsyncConnection(dbpath, storeDateTimeAsTicks: false);
 
             // Blocks until the table exists so later queries never run against a missing table;
             // calling this from the UI thread waits synchronously.

@@ -20,7 +20,7 @@ namespace App.Escola.Repository
         {
             var dbpath = DependencyService.Get<IPath>().GetPath("dbap2024.db3");
 
-            _connection = new SQLiteAsyncConnection(dbpath);
+            _connection = new SQLiteAsyncConnection(dbpath, storeDateTimeAsTicks: false);
 
             // Blocks until the table exists, because DeleteAll drops it and a new instance must
             // recreate it before use.

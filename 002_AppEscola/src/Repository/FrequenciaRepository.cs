@@ -19,7 +19,9 @@ namespace App.Escola.Repository
         {
             var dbpath = DependencyService.Get<IPath>().GetPath("dbap2024.db3");
 
-            _connection = new SQLiteAsyncConnection(dbpath);
+            // Dates are kept as text so that strftime in List can read their month; every
+            // repository opens the file alike, since sqlite-net shares one connection per file.
+            _connection = new SQLiteAsyncConnection(dbpath, storeDateTimeAsTicks: false);
 
             _connection.CreateTableAsync<Frequencia>().Wait();
         }

@@ -209,6 +209,8 @@ namespace App.Escola.ViewModel
                     11 => "NOVEMBRO",
                     _ => "DEZEMBRO",
                 };
+                OnPropertyChanged(nameof(Min));
+                OnPropertyChanged(nameof(Max));
             }
             catch (Exception ex)
             {

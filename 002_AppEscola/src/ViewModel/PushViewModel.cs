@@ -51,9 +51,9 @@ namespace App.Escola.ViewModel
                 IsLoading = true;
                 Push = await PushService.Obter();
                 // Subscribed only after the stored value is loaded, so a "PushSet" sent earlier is
-                // not handled; there is no matching Unsubscribe, so the subscription lasts as long
-                // as MessagingCenter keeps this instance.
-                MessagingCenter.Subscribe<PushView>(this, "PushSet", async (sender) => await PushSet());
+                // not handled; there is no matching Unsubscribe, so only this view model's own page
+                // is heeded, not one opened before it.
+                MessagingCenter.Subscribe<PushView>(this, "PushSet", async (sender) => { if (sender.BindingContext == this) await PushSet(); });
                 IsLoading = false;
 
                 VerificarPushDispositivo();
