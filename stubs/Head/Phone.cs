@@ -33,6 +33,9 @@ namespace App.Escola.Head
 
         Phone()
         {
+            // The app blocks pool threads on its database; enough of them keeps its background
+            // loads starting at once, as on a phone.
+            ThreadPool.SetMinThreads(64, 64);
             _mainThread = new Thread(Loop) { IsBackground = true, Name = "main" };
             _mainThread.Start();
             Device.PlatformServices = new PlatformServices(this);
@@ -88,6 +91,7 @@ namespace App.Escola.Head
                 }
                 catch (Exception ex)
                 {
+                    ex = ex.GetBaseException();
                     Console.WriteLine($"[erro] {ex.GetType().Name}: {ex.Message}");
                 }
                 finally

@@ -63,7 +63,7 @@ namespace App.Escola.Head
             }
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new IsolatedStorage();
         public void OpenUriAction(Uri uri) => Console.WriteLine($"[browser] {uri}");
         public void QuitApplication() => _phone.Quit();
 
@@ -78,6 +78,19 @@ namespace App.Escola.Head
                 }
             }), null, interval, interval);
         }
+    }
+
+    /// <summary>The app's own storage (Xamarin.Forms keeps its image cache there): the data folder.</summary>
+    class IsolatedStorage : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Phone.DataFolder, path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     class HeadTicker : Ticker
@@ -146,7 +159,7 @@ namespace App.Escola.Head
     }
 
     /// <summary>Whether this device lets the app notify: the head's setting APPESCOLA_NOTIFICATIONS.</summary>
-    class HeadNotifications : INotificationsInterface
+    public class HeadNotifications : INotificationsInterface
     {
         public static bool Allowed { get; set; } = Environment.GetEnvironmentVariable("APPESCOLA_NOTIFICATIONS") != "off";
 

@@ -160,6 +160,7 @@ IResult Watchers(HttpContext context, string path, JsonElement body)
             Save();
             return Results.StatusCode(201);
         case "observados/excluir":
+            if (!seed.Alunos.Any(a => a.Id == idaluno)) return Erro("Aluno não encontrado", "idaluno");
             if (vinculo == null) return Results.NotFound();
             state.Vinculos.Remove(vinculo);
             Save();
