@@ -284,7 +284,14 @@ namespace App.Escola.Service
         {
             var idescolalocal = new IDAluno(idaluno);
             // The card blob name is the student id upper-cased.
-            var url = StorageDNES + idaluno.ToUpper();
+            return await ObterBase64(StorageDNES + idaluno.ToUpper());
+        }
+
+        /// <summary>
+        /// Downloads a blob as Base64; a failed download gives null.
+        /// </summary>
+        internal static async Task<string> ObterBase64(string url)
+        {
             HttpClient httClient = new HttpClient();
             try
             {

@@ -2,7 +2,6 @@ using App.Escola.Model;
 using App.Escola.Repository;
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace App.Escola.Service
@@ -22,7 +21,7 @@ namespace App.Escola.Service
         /// </summary>
         public static async Task RegistrarCache(Aluno aluno)
         {
-            var foto = new FotoApp { Id = aluno.Id, Foto = await Obter(StorageFotos + aluno.Id.ToUpper()) };
+            var foto = new FotoApp { Id = aluno.Id, Foto = await AlunosService.ObterBase64(StorageFotos + aluno.Id.ToUpper()) };
             var repositorioFotos = new FotoAppRepository();
             if (await repositorioFotos.Get(aluno.Id) == null)
             {
@@ -33,7 +32,7 @@ namespace App.Escola.Service
                 await repositorioFotos.Update(foto);
             }
 
-            var thumb = new FotoThumb { Id = aluno.Id, Foto = await Obter(StorageThumbs + aluno.Id.ToUpper()) };
+            var thumb = new FotoThumb { Id = aluno.Id, Foto = await AlunosService.ObterBase64(StorageThumbs + aluno.Id.ToUpper()) };
             var repositorioThumbs = new FotoThumbRepository();
             if (await repositorioThumbs.Get(aluno.Id) == null)
             {
@@ -59,24 +58,6 @@ namespace App.Escola.Service
             }
 
             return foto;
-        }
-
-        private static async Task<string> Obter(string url)
-        {
-            HttpClient httpClient = new HttpClient();
-            try
-            {
-                var bytes = await httpClient.GetByteArrayAsync(url);
-                return Convert.ToBase64String(bytes);
-            }
-            catch
-            {
-                return null;
-            }
-            finally
-            {
-                httpClient.Dispose();
-            }
         }
     }
 }
