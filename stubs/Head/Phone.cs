@@ -45,8 +45,8 @@ namespace App.Escola.Head
             DependencyService.Register<IPath, HeadPath>();
             DependencyService.Register<IFileSave, HeadFileSave>();
             DependencyService.Register<INotificationsInterface, HeadNotifications>();
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => _alerts.Enqueue(args));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => _alerts.Enqueue(args));
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) => _alerts.Enqueue(MainThreadOnly(args)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) => _alerts.Enqueue(MainThreadOnly(args)));
             DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
             {
                 if (listener.Name == "HttpHandlerDiagnosticListener")
@@ -68,6 +68,7 @@ namespace App.Escola.Head
             _instance = _instance ?? new Phone();
             _instance.Quitting = false;
             _instance._shown = null;
+            while (_instance._alerts.TryDequeue(out _)) { }
             _instance.Invoke(() => new App());
             _instance.Settle();
             return _instance;
@@ -76,6 +77,9 @@ namespace App.Escola.Head
         internal bool OnMainThread => Thread.CurrentThread == _mainThread;
 
         internal void Post(Action action) => _queue.Add(action);
+
+        /// <summary>As on the phone, a dialog can only be opened from the main thread.</summary>
+        object MainThreadOnly(object alert) => OnMainThread ? alert : throw new InvalidOperationException("Only the main thread can open a dialog.");
 
         internal void Quit() => Quitting = true;
 
