@@ -36,6 +36,8 @@ namespace App.Escola.Tests
                 Assert.Equal("37B148AAEB6A", id.Text);
                 id.Text = "37B1";
                 Assert.Equal("37B1", id.Text);
+                id.Text = null;
+                Assert.Null(id.Text);
             });
         }
 

@@ -1,6 +1,7 @@
 using App.Escola.Model;
 using App.Escola.Repository;
 using App.Escola.View;
+using App.Escola.ViewModel;
 using System;
 using System.IO;
 using System.Linq;
@@ -24,7 +25,11 @@ namespace App.Escola.Tests
         [Fact]
         public async Task MessagesAreListedNewestFirstWithTheirReadMarker()
         {
-            await OpenMessages();
+            // João's school sends Maria the same school-wide messages; each student keeps a copy.
+            await StartSignedIn("37B148AAEB7D", Maria);
+            Open(() => new MensagensView("37B148AAEB7D"));
+            Run("back");
+            Open(() => new MensagensView(Maria));
 
             var lines = Screen.Split('\n').Where(l => l.Contains("item")).ToList();
             Assert.Equal(3, lines.Count);
@@ -106,6 +111,13 @@ namespace App.Escola.Tests
             var bytes = File.ReadAllBytes(anexo.Arquivo);
             Assert.StartsWith("%PDF-1.4", System.Text.Encoding.ASCII.GetString(bytes));
             Assert.Contains($"pdf: {bytes.Length} bytes", Screen);
+
+            Run("back");
+            var mensagem = (await new MensagemRepository().List(Maria)).Single(m => m.Assunto == "Reunião de pais e mestres");
+            Open(() => new PDFView(mensagem, new Anexo { Id = Guid.NewGuid(), Tipo = "PDF" }));
+            Answer("Ocorreu um erro na obtenção do arquivo anexo solicitado");
+            Assert.Contains("pdf: vazio", Screen);
+            Assert.False(((PDFViewModel)Phone.CurrentPage.BindingContext).IsLoading);
         }
 
         [Fact]

@@ -20,9 +20,11 @@ namespace App.Escola.Tests
             Assert.Equal("0", id.DV);
             Assert.Equal("37B148AAEB6A", id.IdHex);
 
-            var invalid = new IDAluno("XYZ");
-            Assert.Equal(string.Empty, invalid.IdHex);
-            Assert.Null(invalid.IdEscola);
+            foreach (var invalid in new[] { new IDAluno("XYZ"), new IDAluno("1F") })
+            {
+                Assert.Equal(string.Empty, invalid.IdHex);
+                Assert.Null(invalid.IdEscola);
+            }
         }
 
         [Fact]

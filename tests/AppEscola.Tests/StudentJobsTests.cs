@@ -1,6 +1,10 @@
+using App.Escola.Model;
 using App.Escola.Repository;
 using App.Escola.View;
+using Newtonsoft.Json;
+using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 using Xunit;
 
 namespace App.Escola.Tests
@@ -11,13 +15,14 @@ namespace App.Escola.Tests
         [Fact]
         public async Task StudentListFetchesTheLinkedStudentsWithThumbnailsAndOpensOne()
         {
-            await StartSignedIn("37B148AAEB85", "37B148AAEB6A");
+            await StartSignedIn("37B148AAEB85", "37B148AAEB6A", "3D87FFD18354");
 
             var screen = Screen;
             Assert.Contains("item imagem: (imagem) | MARIA CLARA SOUZA | ESCOLA MUNICIPAL MONTEIRO LOBATO | 5º ANO A", screen);
             Assert.Contains("item BIA LIMA | ESCOLA MUNICIPAL MONTEIRO LOBATO | 1º ANO C", screen);
+            Assert.Contains("item GABRIEL SANTOS | COLÉGIO ESTADUAL CECÍLIA MEIRELES | 1ª SÉRIE EM", screen);
             Assert.True(screen.IndexOf("BIA LIMA") < screen.IndexOf("MARIA CLARA"));
-            Assert.Equal(2, (await new AlunoRepository().List()).Count);
+            Assert.Equal(3, (await new AlunoRepository().List()).Count);
 
             Run("pick MARIA CLARA");
             Assert.StartsWith("== ALUNO ==", Screen);
@@ -80,6 +85,28 @@ namespace App.Escola.Tests
             Assert.DoesNotContain("JOÃO PEDRO", Screen);
             Assert.Null(await new AlunoRepository().Get("37B148AAEB7D"));
             Assert.DoesNotContain("37B148AAEB7D", await Get("https://watchers-api.example/observados", account.Token.Access_Token));
+
+            Run("pick MARIA CLARA", "tap excluir.png");
+            Answer("Deseja excluir o cadastro deste aluno?", "Sim");
+            Answer("Cadastro excluido com sucesso");
+            Assert.StartsWith("== ALUNOS ==", Screen);
+            Assert.Empty(await new AlunoRepository().List());
+        }
+
+        [Fact]
+        public async Task StudentPageWarnsOfAMissingPhotoAndClosesWhenTheStudentCannotBeLoaded()
+        {
+            await StartSignedIn("37B148AAEB85", "37B148AAEB6A");
+
+            Run("pick BIA LIMA");
+            Answer("O aluno não possui fotografia cadastrada.");
+            Assert.Contains("ANA BEATRIZ LIMA", Screen);
+
+            Run("back");
+            Phone.Invoke(() => Application.Current.Properties["AppEscolaToken"] = JsonConvert.SerializeObject(new Token { Access_Token = "desconhecido", Expires = DateTime.Now.AddDays(1) }));
+            Run("pick MARIA CLARA");
+            Answer("código do erro: Forbidden");
+            Assert.StartsWith("== ALUNOS ==", Screen);
         }
 
         [Fact]
@@ -99,9 +126,10 @@ namespace App.Escola.Tests
         [Fact]
         public async Task ProfileShowsTheFieldsTheStudentHas()
         {
-            await StartSignedIn("37B148AAEB6A", "37B148AAEB85");
+            await StartSignedIn("37B148AAEB6A", "37B148AAEB85", "3D87FFD18354");
             var maria = await new AlunoRepository().Get("37B148AAEB6A");
             var ana = await new AlunoRepository().Get("37B148AAEB85");
+            var gabriel = await new AlunoRepository().Get("3D87FFD18354");
 
             Open(() => new PerfilView(maria));
             var screen = Screen;
@@ -113,6 +141,12 @@ namespace App.Escola.Tests
             Run("back");
             Open(() => new PerfilView(ana));
             Assert.Contains("NOME SOCIAL\nBIA LIMA", Screen);
+            Assert.DoesNotContain("CPF", Screen);
+
+            Run("back");
+            Open(() => new PerfilView(gabriel));
+            Assert.Contains("NOME COMPLETO\nGABRIEL SANTOS\nNASCIMENTO\n08/11/2010\n", Screen);
+            Assert.DoesNotContain("NOME SOCIAL", Screen);
             Assert.DoesNotContain("CPF", Screen);
         }
     }

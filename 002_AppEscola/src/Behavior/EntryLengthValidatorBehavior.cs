@@ -24,7 +24,7 @@ namespace App.Escola.Behavior
         {
             var entry = (Entry)sender;
             // if the lenght is greater than the MaxLength, then remove the last character
-            if (entry.Text.Length > MaxLength)
+            if (entry.Text?.Length > MaxLength)
             {
                 var val = entry.Text;
                 val = val.Remove(val.Length - 1);

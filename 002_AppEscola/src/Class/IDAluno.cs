@@ -22,8 +22,9 @@ namespace App.Escola.Class
 
         private void Obter(string id)
         {
-            // If the hex parse fails, every property keeps its default and IdHex stays empty.
-            if (!ulong.TryParse(id, System.Globalization.NumberStyles.HexNumber, null, out ulong idint))
+            // If the hex parse fails or gives fewer than 14 decimal digits, every property keeps its
+            // default and IdHex stays empty.
+            if (!ulong.TryParse(id, System.Globalization.NumberStyles.HexNumber, null, out ulong idint) || idint.ToString().Length < 14)
                 return;
 
             // The first decimal digit is an offset from 2020, so 3 gives 2023.

@@ -45,9 +45,9 @@ namespace App.Escola.Repository
 
         public async Task Update(Mensagem mensagem)
         {
-            // Looks up by Id to obtain the stored Key, since UpdateAsync matches on the primary
-            // key and the caller's Key may not be set.
-            var msg = await _connection.Table<Mensagem>().Where(x => x.Id == mensagem.Id).FirstOrDefaultAsync();
+            // Looks up by Id and student to obtain the stored Key, since UpdateAsync matches on the
+            // primary key and the caller's Key may not be set.
+            var msg = await _connection.Table<Mensagem>().Where(x => x.Id == mensagem.Id && x.IdAluno == mensagem.IdAluno).FirstOrDefaultAsync();
 
             // A message not already stored is silently ignored rather than inserted.
             if (msg != null)

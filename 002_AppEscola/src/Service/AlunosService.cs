@@ -213,7 +213,8 @@ namespace App.Escola.Service
                         throw new Exception(mensagem);
                     }
                 }
-                else
+                // NoContent: the user follows no students, so there is nothing to cache.
+                else if (response.StatusCode != HttpStatusCode.NoContent)
                 {
                     throw new Exception(string.Format("Ocorreu um erro na sua tentativa de registro em cache do aluno (código do erro: {0}).", response.StatusCode));
                 }

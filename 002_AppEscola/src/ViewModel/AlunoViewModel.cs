@@ -95,13 +95,14 @@ namespace App.Escola.ViewModel
                 FotoApp foto = await FotosService.ObterApp(idaluno);
                 // The photo arrives as Base64; invalid data throws here and is caught below like
                 // any other load error.
-                this.Foto = ImageSource.FromStream(() => new MemoryStream(Convert.FromBase64String(foto.Foto)));
+                var bytes = Convert.FromBase64String(foto.Foto);
+                this.Foto = ImageSource.FromStream(() => new MemoryStream(bytes));
 
             }
             catch (Exception ex)
             {
                 IsLoading = false;
-                await Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok");
+                await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok"));
 
             }
         }
@@ -120,10 +121,10 @@ namespace App.Escola.ViewModel
             catch (Exception ex)
             {
                 IsLoading = false;
-                await Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok");
+                await Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok"));
                 // If the student cannot be loaded the page is closed, since every action here
                 // needs Aluno.
-                await ((NavigationPage)Application.Current.MainPage).Navigation.PopAsync(true);
+                await Device.InvokeOnMainThreadAsync(() => ((NavigationPage)Application.Current.MainPage).Navigation.PopAsync(true));
             }
         }
 

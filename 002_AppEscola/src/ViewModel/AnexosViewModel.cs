@@ -122,6 +122,7 @@ namespace App.Escola.ViewModel
                     {
                         await Application.Current.MainPage.DisplayAlert("Aviso", "Não há conexão com a internet, não é possível ver o anexo.", "Ok");
                     });
+                    AnexoSelected = null;
                     return;
                 }
 
@@ -179,6 +180,7 @@ namespace App.Escola.ViewModel
                 catch (Exception ex)
                 {
                     IsLoading = false;
+                    AnexoSelected = null;
                     Device.BeginInvokeOnMainThread(async () =>
                     {
                         await Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok");

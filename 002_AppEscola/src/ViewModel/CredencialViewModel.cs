@@ -153,7 +153,7 @@ namespace App.Escola.ViewModel
                 });
 
                 // Without a record there is nothing to edit, so the page is closed.
-                await ((NavigationPage)Application.Current.MainPage).Navigation.PopAsync(true);
+                await Device.InvokeOnMainThreadAsync(() => ((NavigationPage)Application.Current.MainPage).Navigation.PopAsync(true));
             }
         }
 

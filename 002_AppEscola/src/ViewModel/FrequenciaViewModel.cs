@@ -138,7 +138,7 @@ namespace App.Escola.ViewModel
             {
                 _mes--;
                 // Each tap starts its own load without waiting, so quick taps can run loads at the
-                // same time, and the one that finishes last sets the list.
+                // same time; only the load of the month still selected sets the list.
                 Task.Run(() => CarregarFrequencia());
             }
         }
@@ -185,7 +185,9 @@ namespace App.Escola.ViewModel
             {
                 IsLoading = true;
 
-                List<Frequencia> lista = await new FrequenciaService().Listar(_idAluno, _mes);
+                int mes = _mes;
+                List<Frequencia> lista = await new FrequenciaService().Listar(_idAluno, mes);
+                if (mes != _mes) return;
 
                 Frequencias = new ObservableCollection<Frequencia>(lista);
 
@@ -194,7 +196,7 @@ namespace App.Escola.ViewModel
                 IsLoading = false;
 
                 // Any value other than 1 to 11 shows as DEZEMBRO; for example 12 gives DEZEMBRO.
-                Mes = _mes switch
+                Mes = mes switch
                 {
                     1 => "JANEIRO",
                     2 => "FEVEREIRO",

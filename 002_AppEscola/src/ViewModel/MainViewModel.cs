@@ -132,7 +132,7 @@ namespace App.Escola.ViewModel
                     (alunos, fotos) => new
                     {
                         alunos.Id,
-                        Nome = string.IsNullOrEmpty(alunos.NomeSocial.Trim())?alunos.Nome:alunos.NomeSocial,
+                        Nome = string.IsNullOrEmpty(alunos.NomeSocial?.Trim())?alunos.Nome:alunos.NomeSocial,
                         Instituicao = alunos.NomeInstituicao,
                         alunos.Turma,
                         fotos.Foto

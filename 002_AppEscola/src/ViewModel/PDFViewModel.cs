@@ -1,6 +1,7 @@
 using App.Escola.Model;
 using App.Escola.Service;
 
+using System;
 using System.ComponentModel;
 using System.IO;
 using System.Threading.Tasks;
@@ -48,19 +49,28 @@ namespace App.Escola.ViewModel
 
         public PDFViewModel(Mensagem mensagem, Anexo anexo)
         {
-            // Runs off the UI thread; CarregarPDF is async void, so an exception from the service
-            // is not caught here or by this constructor.
+            // Runs off the UI thread; errors are caught inside and shown as an alert.
             Task.Run(() => CarregarPDF(mensagem, anexo));
         }
 
         private async void CarregarPDF(Mensagem mensagem, Anexo anexo)
         {
-            IsLoading = true;
+            try
+            {
+                IsLoading = true;
 
-            PdfDocumentStream = await AnexosService.PDF(mensagem, anexo);
+                PdfDocumentStream = await AnexosService.PDF(mensagem, anexo);
 
-            // Only reached when the load succeeds; if the service throws, IsLoading stays true.
-            IsLoading = false;
+                IsLoading = false;
+            }
+            catch (Exception ex)
+            {
+                IsLoading = false;
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("Aviso", ex.Message, "Ok");
+                });
+            }
         }
 
         private void OnPropertyChanged(string NameProperty = null)

@@ -40,12 +40,11 @@ namespace App.Escola.ViewModel
             // device culture.
             Nascimento = Aluno.Nascimento.ToString("dd/MM/yyyy");
 
-            // Trim is called before the null check, so a null NomeSocial, CPF, Email or Celular
-            // throws here rather than hiding the field; whitespace-only values count as empty.
-            IsNomeSocialVisible = !string.IsNullOrEmpty(Aluno.NomeSocial.Trim());
-            IsCPFVisible = !string.IsNullOrEmpty(Aluno.CPF.Trim());
-            IsEmailVisible = !string.IsNullOrEmpty(Aluno.Email.Trim());
-            IsCelularVisible = !string.IsNullOrEmpty(Aluno.Celular.Trim());
+            // A null or whitespace-only NomeSocial, CPF, Email or Celular hides its field.
+            IsNomeSocialVisible = !string.IsNullOrEmpty(Aluno.NomeSocial?.Trim());
+            IsCPFVisible = !string.IsNullOrEmpty(Aluno.CPF?.Trim());
+            IsEmailVisible = !string.IsNullOrEmpty(Aluno.Email?.Trim());
+            IsCelularVisible = !string.IsNullOrEmpty(Aluno.Celular?.Trim());
         }
 
 

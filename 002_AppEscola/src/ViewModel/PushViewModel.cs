@@ -65,7 +65,7 @@ namespace App.Escola.ViewModel
                 Device.BeginInvokeOnMainThread(() => Application.Current.MainPage.DisplayAlert("Aviso", e.Message, "Ok"));
                 // On failure the screen is closed; this assumes MainPage is a NavigationPage,
                 // otherwise the cast yields null and this line throws.
-                await (Application.Current.MainPage as NavigationPage).Navigation.PopAsync(true);
+                await Device.InvokeOnMainThreadAsync(() => (Application.Current.MainPage as NavigationPage).Navigation.PopAsync(true));
             }
         }
 

@@ -114,9 +114,9 @@ namespace App.Escola.ViewModel
                 IsLoading = true;
                 // Values are normalised before sending: name upper-cased, email lower-cased, and
                 // parentheses stripped from the phone, so "(11) 99999-0000" becomes "11
-                // 99999-0000" with space and dash kept. The password is trimmed here but was
-                // validated untrimmed.
-                await Service.CredencialService.Registrar(Nome.Trim().ToUpper(), Email.Trim().ToLower().Trim(), Celular.Trim().Replace("(", string.Empty).Replace(")", string.Empty), Senha.Trim());
+                // 99999-0000" with space and dash kept. The password is sent as it was validated
+                // and as the login sends it.
+                await Service.CredencialService.Registrar(Nome.Trim().ToUpper(), Email.Trim().ToLower().Trim(), Celular.Trim().Replace("(", string.Empty).Replace(")", string.Empty), Senha);
                 IsLoading = false;
                 await Application.Current.MainPage.DisplayAlert("Sucesso", "Seu registro foi efetuado com sucesso e agora você já poderá efetuar seu login.", "Ok");
                 // Replaces the whole navigation stack so Back cannot return to the registration
