@@ -13,13 +13,13 @@ namespace App.Escola.Class
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var NewV = (string)value;
+            var base64 = (string)value;
 
-            if (NewV == null) return null;
+            if (base64 == null) return null;
 
             // Bytes are decoded once here so the stream factory can rebuild a fresh stream each
             // time the image reloads.
-            var imageBytes = System.Convert.FromBase64String(NewV);
+            var imageBytes = System.Convert.FromBase64String(base64);
             return ImageSource.FromStream(() => new MemoryStream(imageBytes));
         }
 

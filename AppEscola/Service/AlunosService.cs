@@ -283,7 +283,6 @@ namespace App.Escola.Service
 
         private static async Task<string> ObterDNE(string idaluno)
         {
-            var idescolalocal = new IDAluno(idaluno);
             // The card blob name is the student id upper-cased.
             return await ObterBase64(StorageDNES + idaluno.ToUpper());
         }
@@ -293,10 +292,10 @@ namespace App.Escola.Service
         /// </summary>
         internal static async Task<string> ObterBase64(string url)
         {
-            HttpClient httClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             try
             {
-                var bytes = await httClient.GetByteArrayAsync(url);
+                var bytes = await httpClient.GetByteArrayAsync(url);
                 return Convert.ToBase64String(bytes);
             }
             catch
@@ -305,7 +304,7 @@ namespace App.Escola.Service
             }
             finally
             {
-                httClient.Dispose();
+                httpClient.Dispose();
             }
         }
 

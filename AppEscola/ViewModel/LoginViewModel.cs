@@ -146,7 +146,7 @@ namespace App.Escola.ViewModel
         {
             get
             {
-                return new Command(Sigin);
+                return new Command(SignIn);
             }
         }
 
@@ -201,7 +201,7 @@ namespace App.Escola.ViewModel
         /// <summary>
         /// These pushes are not awaited, so errors during navigation are not caught here.
         /// </summary>
-        private void Sigin()
+        private void SignIn()
         {
             ((NavigationPage)Application.Current.MainPage).Navigation.PushAsync(new SignInView());
         }

@@ -127,15 +127,15 @@ namespace App.Escola.ViewModel
 
                 // Inner join: a student with no matching thumbnail Id is left out of the list.
                 var joined = alunoslista.Join(fotoslista,
-                    alunos => alunos.Id,
-                    fotos => fotos.Id,
-                    (alunos, fotos) => new
+                    aluno => aluno.Id,
+                    foto => foto.Id,
+                    (aluno, foto) => new
                     {
-                        alunos.Id,
-                        Nome = string.IsNullOrEmpty(alunos.NomeSocial?.Trim())?alunos.Nome:alunos.NomeSocial,
-                        Instituicao = alunos.NomeInstituicao,
-                        alunos.Turma,
-                        fotos.Foto
+                        aluno.Id,
+                        Nome = string.IsNullOrEmpty(aluno.NomeSocial?.Trim())?aluno.Nome:aluno.NomeSocial,
+                        Instituicao = aluno.NomeInstituicao,
+                        aluno.Turma,
+                        foto.Foto
                     });
 
                 Alunos = new ObservableCollection<object>(joined);

@@ -80,8 +80,8 @@ namespace App.Escola.ViewModel
         /// A new Command is built on every read of the property, so CanExecute state is not kept
         /// between bindings.
         /// </summary>
-        public Command SiginCommand { get { return new Command(async () => await Signin()); } }
-        public Command LoginCommand { get { return new Command((() => Login())); } }
+        public Command SiginCommand { get { return new Command(async () => await SignIn()); } }
+        public Command LoginCommand { get { return new Command(() => Login()); } }
 
 
 
@@ -94,7 +94,7 @@ namespace App.Escola.ViewModel
 
 
 
-        private async System.Threading.Tasks.Task Signin()
+        private async System.Threading.Tasks.Task SignIn()
         {
             try
             {
@@ -109,7 +109,7 @@ namespace App.Escola.ViewModel
                 if (Senha != SenhaConfirmacao) { SenhaConfirmacaoValidation = "Não confere com a senha."; }
 
                 // Relies on the setters above having already updated the visibility flags.
-                if (NomeValidationIsVisible || EmailValidationIsVisible || CelularValidationIsVisible || SenhaValidationIsVisible || SenhaConfirmacaoValidationIsVisible || EmailValidationIsVisible) { return; }
+                if (NomeValidationIsVisible || EmailValidationIsVisible || CelularValidationIsVisible || SenhaValidationIsVisible || SenhaConfirmacaoValidationIsVisible) { return; }
 
                 IsLoading = true;
                 // Values are normalised before sending: name upper-cased, email lower-cased, and
