@@ -12,7 +12,7 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>The behaviours and service branches the jobs rest on.</summary>
+    /// <summary>The behaviours and service branches the app rests on.</summary>
     public class BranchesTests : AppTest
     {
         [Fact]

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>Jobs 15 to 17: attendance, its photos and the student card.</summary>
-    public class AttendanceJobsTests : AppTest
+    /// <summary>Attendance, its photos and the student card.</summary>
+    public class AttendanceTests : AppTest
     {
         const string Maria = "37B148AAEB6A";
 

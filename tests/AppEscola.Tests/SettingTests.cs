@@ -7,8 +7,8 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>Jobs 18 to 21: settings, push notifications, account data and password.</summary>
-    public class SettingJobsTests : AppTest
+    /// <summary>Settings, push notifications, account data and password.</summary>
+    public class SettingTests : AppTest
     {
         [Fact]
         public async Task SettingsOpenTheirPagesOnlineAndShowANoticeOffline()

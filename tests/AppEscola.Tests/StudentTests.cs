@@ -9,8 +9,8 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>Jobs 5 to 9: the student list, refresh, add, the student page and the profile.</summary>
-    public class StudentJobsTests : AppTest
+    /// <summary>The student list, refresh, add, the student page and the profile.</summary>
+    public class StudentTests : AppTest
     {
         [Fact]
         public async Task StudentListFetchesTheLinkedStudentsWithThumbnailsAndOpensOne()

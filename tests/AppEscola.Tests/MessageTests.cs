@@ -10,8 +10,8 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>Jobs 10 to 14: messages, one message, attachments, PDF and image attachments.</summary>
-    public class MessageJobsTests : AppTest
+    /// <summary>Messages, one message, attachments, PDF and image attachments.</summary>
+    public class MessageTests : AppTest
     {
         const string Maria = "37B148AAEB6A";
 

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace App.Escola.Tests
 {
-    /// <summary>Jobs 1 to 4: start, sign in, register an account, forgotten password.</summary>
-    public class SignInJobsTests : AppTest
+    /// <summary>Start, sign in, register an account, forgotten password.</summary>
+    public class SignInTests : AppTest
     {
         [Fact]
         public async Task StartOpensTheStudentListOnlyWithASavedValidToken()
