@@ -69,6 +69,11 @@ namespace App.Escola.Head
             _instance.Quitting = false;
             _instance._shown = null;
             while (_instance._alerts.TryDequeue(out _)) { }
+            // As a new process on the phone would, the new start drops the last run's app, so its
+            // pages no longer answer the new run's messages.
+            _instance.Invoke(() => { Application.Current = null; });
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             _instance.Invoke(() => new App());
             _instance.Settle();
             return _instance;
